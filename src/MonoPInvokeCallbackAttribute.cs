@@ -1,0 +1,10 @@
+using System;
+
+public sealed class MonoPInvokeCallbackAttribute : Attribute {
+	/// <summary>
+	/// The type argument is accepted but never stored; the attribute only marks methods.
+	/// </summary>
+	public MonoPInvokeCallbackAttribute (Type type)
+	{
+	}
+}
