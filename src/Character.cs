@@ -17,4 +17,6 @@ public class Character : ScriptableObject
 	public int clearCompRateDenomi; // 全体クリア率分母値
 	public string[] albumScenarioLabels;
 	public string[] progressStatusLabels;
+
+	public static readonly Character None = null; // 未選択
 }

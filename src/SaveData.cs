@@ -56,8 +56,8 @@ public class SaveData : BaseSaveData
         }
 
         uuid = GetString("uuid", string.Empty);
-        // SaveAll stores null as an empty string, so after a save this reads back as "" rather
-        // than null.
+        // SaveAll stores null as an empty string, which stays empty when encrypted, so it reads
+        // back as the default null.
         lastClearScenario = GetString("lastClearScenario", null);
         // The load helpers add entries without clearing the sets first, so a repeated LoadAll
         // merges stored entries into what is already in memory.

@@ -1,0 +1,78 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class TitleTests
+{
+	static AudioSource Bgm { get { return Play.Find("SoundManager").GetComponent<AudioSource>(); } }
+
+	[Fact]
+	public void Boot_opens_title_with_music_and_version_and_keeps_the_managers()
+	{
+		Play.Fresh("1-2", "1-1", "1-2");
+		Assert.Equal("Title", Play.Scene);
+		Assert.Equal("ver 1.0.0", Play.Get<Text>("Canvas/Version").text);
+		Assert.True(Bgm.isPlaying);
+		Assert.Equal("Title", Bgm.clip.name);
+		Assert.True(Play.Active("Canvas/Continue"));
+		Assert.False(Play.Active("Canvas/Debug"));
+		var sound = Play.Find("SoundManager");
+		var ads = Play.Find("AdManager");
+		Play.Run("load Home", "load Title");
+		Assert.Same(sound, Play.Find("SoundManager"));
+		Assert.Same(ads, Play.Find("AdManager"));
+		Assert.Single(Loop.roots, r => r.name == "EventSystem");
+	}
+
+	[Fact]
+	public void New_game_starts_at_once_without_progress_and_asks_first_with_it()
+	{
+		Play.Fresh();
+		Play.Run("tap Canvas/NewGame");
+		Assert.Equal("Scenario", Play.Scene);
+		Assert.Equal("1-1", GameContext.scenarioLabel);
+
+		Play.Fresh("2-1", "1-1", "1-2", "2-1");
+		Play.Run("tap Canvas/NewGame");
+		Assert.Equal("Title", Play.Scene);
+		Play.Run("tap Canvas/ConfirmDialog/Cancel");
+		Assert.False(Play.Active("Canvas/ConfirmDialog"));
+		Assert.Equal("2-1", SaveData.lastClearScenario);
+		Play.Run("tap Canvas/NewGame", "tap Canvas/ConfirmDialog/OK");
+		Assert.Equal("Scenario", Play.Scene);
+		Assert.Null(SaveData.lastClearScenario);
+		Assert.Empty(SaveData.clearedScenarioSet);
+	}
+
+	[Fact]
+	public void Continue_follows_the_routing_and_part_two_changes_the_title()
+	{
+		Play.Fresh("2-6", "2-6");
+		Assert.NotEqual("title2", Play.Get<Image>("Canvas/BG").sprite?.name);
+		Play.Run("tap Canvas/Continue");
+		Assert.Equal("CharaSelect", Play.Scene);
+
+		Play.Fresh("D-2-1", "D-2-1");
+		Assert.Equal("title2", Play.Get<Image>("Canvas/BG").sprite.name);
+		Play.Run("tap Canvas/NewGame");
+		Assert.Equal("Scenario", Play.Scene);
+		Assert.Equal("BAD-END", GameContext.scenarioLabel);
+	}
+
+	[Fact]
+	public void Credits_roll_after_the_last_ending_then_title_music()
+	{
+		Play.Fresh("D-2-1", "D-2-1");
+		ScenarioRoutingManager.LoadNextScene("GOOD-END");
+		Play.Run("wait 0");
+		Assert.True(Play.Active("Canvas/Credit"));
+		Assert.Equal("Ending", Bgm.clip.name);
+		Play.Run("wait 10");
+		Assert.True(Play.Active("Canvas/Credit/Text2"));
+		Play.Run("wait 20");
+		Assert.False(Play.Active("Canvas/Credit"));
+		Assert.Equal("Title", Bgm.clip.name);
+		Assert.Equal(1f, Bgm.volume);
+	}
+}
