@@ -18,6 +18,7 @@ static class Play
 	public static void Fresh(string lastClear = null, params string[] cleared)
 	{
 		SaveData.DeleteAll();
+		SaveData.LoadAll();
 		SaveData.InitOnNewGame();
 		SaveData.albumScenarioSet.Clear();
 		SaveData.bgmVolume = SaveData.seVolume = 1f;
@@ -26,6 +27,8 @@ static class Play
 			SaveData.AddClearedScenario(label);
 			SaveData.AddAlbumScenario(label);
 		}
+		SaveData.SaveAll();
+		SaveData.Flush();
 		GameContext.isAlbumMode = GameContext.viewCredit = false;
 		GameContext.scenarioLabel = GameContext.scnarioBackSceneName = GameContext.debugReturnTo = null;
 		GameContext.utageParamSetProc = null;
