@@ -40,8 +40,5 @@ namespace PreviewLabs
 			Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
 			File.WriteAllLines(FilePath, Values.Select(p => p.Key + "\t" + p.Value));
 		}
-
-		// Forgets what is in memory, so the next use reads the file again (a restart).
-		internal static void Reload() { values = null; }
 	}
 }
