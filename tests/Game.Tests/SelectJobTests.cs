@@ -81,8 +81,10 @@ public class SelectJobTests
 		Assert.False(Play.Active("Canvas/DebugPanel"));
 		Play.Run("wait 2.1");
 		Assert.True(Play.Active("Canvas/Explain1"));
+		Assert.True(Play.Find("Canvas/Explain1").transform.position.x > 400f);
 		Play.Run("tap Canvas/Explain1/Next", "tap Canvas/Explain2/Next", "wait 1");
 		Assert.False(Play.Active("Canvas/Explain1"));
+		Assert.Equal(0f, Play.Find("Canvas/Explain3").transform.position.x);
 		Play.Run("tap Canvas/Explain3/Start", "wait 2");
 		var ball = Play.Find("Tasks/Task1/IronBall").transform;
 		float turned = ball.eulerAngles.y;
@@ -95,6 +97,7 @@ public class SelectJobTests
 		Assert.Equal("50%", Play.Get<Text>("Canvas/Cleaness/Text").text);
 		Play.Run("press Tasks/Task1/IronBall/Dirt2", "release", "wait 6");
 		Assert.Equal("100%", Play.Get<Text>("Canvas/Cleaness/Text").text);
+		Assert.Equal(0f, Play.Find("Tasks/Task1/IronBall/Dirt2").transform.localScale.x);
 		Assert.Equal("1個洗いました。あと4個です。続けますか？", Play.Get<Text>("Canvas/ContinueConfirm/Text").text);
 		Play.Run("tap Canvas/ContinueConfirm/Finish");
 		Assert.Equal("普通の鉄球をもらって終わりますか？", Play.Get<Text>("Canvas/FinishConfirm/Text").text);
