@@ -95,7 +95,6 @@ namespace UnityEngine
 			if (json.ValueKind == JsonValueKind.Null) return null;
 			if (type == typeof(string)) return json.GetString();
 			if (type == typeof(bool)) return json.GetBoolean();
-			if (type.IsEnum) return json.ValueKind == JsonValueKind.String ? Enum.Parse(type, json.GetString()) : Enum.ToObject(type, json.GetInt32());
 			if (type.IsPrimitive) return Convert.ChangeType(json.GetDouble(), type);
 			if (type.IsArray) {
 				var items = json.EnumerateArray().Select(e => Read(type.GetElementType(), e)).ToArray();

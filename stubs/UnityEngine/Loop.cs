@@ -144,26 +144,13 @@ namespace UnityEngine
 
 		internal static void Step(MonoBehaviour mb, Coroutine co)
 		{
-			while (co.stack.Count > 0) {
-				IEnumerator e = co.stack.Peek();
-				if (!e.MoveNext()) {
-					co.stack.Pop();
-					continue;
-				}
-				object y = e.Current;
-				co.resumeTime = 0;
+			if (co.routine.MoveNext()) {
+				var wait = co.routine.Current as WaitForSeconds;
+				co.resumeTime = wait == null ? 0 : Time.time + wait.seconds;
 				co.resumeFrame = frameCount + 1;
-				co.waitFor = null;
-				if (y is WaitForSeconds w) co.resumeTime = Time.time + w.seconds;
-				else if (y is Coroutine inner) co.waitFor = inner;
-				else if (y is IEnumerator nested) {
-					co.stack.Push(nested);
-					continue;
-				}
-				return;
+			} else {
+				mb.coroutines.Remove(co);
 			}
-			co.done = true;
-			mb.coroutines.Remove(co);
 		}
 
 		static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.awoken && mb.enabled && mb.gameObject.activeInHierarchy; }
@@ -180,7 +167,7 @@ namespace UnityEngine
 			foreach (var mb in behaviours.ToList().Where(b => b.started && Live(b))) Call(mb, "Update");
 			foreach (var mb in behaviours.ToList().Where(b => !b.destroyed && b.gameObject.activeInHierarchy)) {
 				foreach (var co in mb.coroutines.ToList()) {
-					if (!mb.coroutines.Contains(co) || co.resumeFrame > frameCount || Time.time < co.resumeTime || (co.waitFor != null && !co.waitFor.done)) continue;
+					if (!mb.coroutines.Contains(co) || co.resumeFrame > frameCount || Time.time < co.resumeTime) continue;
 					Step(mb, co);
 				}
 			}
@@ -193,7 +180,6 @@ namespace UnityEngine
 		}
 
 		internal static void Load(string name, bool additive) { loads.Add(new KeyValuePair<string, bool>(name, additive)); }
-		internal static bool Loading { get { return loads.Count > 0; } }
 
 		static void Build(string name, bool additive)
 		{

@@ -28,7 +28,6 @@ namespace UnityEngine
 		public override string ToString() { return name; }
 
 		public static void Destroy(Object o) { Loop.Destroy(o); }
-		public static void Destroy(Object o, float t) { Loop.Destroy(o); }
 		public static void DestroyImmediate(Object o) { Loop.Destroy(o); }
 		public static void DestroyObject(Object o) { Loop.Destroy(o); }
 
@@ -69,8 +68,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public Transform transform { get; private set; }
 		public GameObject gameObject { get { return this; } }
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name, params Type[] types)
 		{
@@ -134,8 +131,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null); }
-
 		public void SendMessage(string methodName, object value)
 		{
 			foreach (var mb in components.OfType<MonoBehaviour>().ToList()) {
@@ -155,7 +150,6 @@ namespace UnityEngine
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
-		public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
 	}
 
 	public class Behaviour : Component
@@ -165,12 +159,9 @@ namespace UnityEngine
 
 	public class Coroutine
 	{
-		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-		internal IEnumerator root;
+		internal IEnumerator routine;
 		internal float resumeTime;
 		internal int resumeFrame;
-		internal Coroutine waitFor;
-		internal bool done;
 	}
 
 	public class WaitForSeconds
@@ -190,14 +181,12 @@ namespace UnityEngine
 				Debug.LogWarning("Coroutine couldn't be started because " + name + " is inactive");
 				return null;
 			}
-			var co = new Coroutine { root = routine };
-			co.stack.Push(routine);
+			var co = new Coroutine { routine = routine };
 			coroutines.Add(co);
 			Loop.Step(this, co);
 			return co;
 		}
 
-		public void StopCoroutine(IEnumerator routine) { coroutines.RemoveAll(c => c.root == routine && (c.done = true)); }
-		public void StopAllCoroutines() { coroutines.Clear(); }
+		public void StopCoroutine(IEnumerator routine) { coroutines.RemoveAll(c => c.routine == routine); }
 	}
 }
