@@ -10,7 +10,9 @@ using Xunit;
 // Plays the game through the player's typed commands, from a fresh start with no save data.
 static class Play
 {
-	static Play()
+	// Before any test touches the save data, so the user's own save file is never used.
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void UseTemporarySaveFolder()
 	{
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid());
 	}
