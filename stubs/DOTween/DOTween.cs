@@ -15,7 +15,7 @@ namespace DG.Tweening
 	{
 		internal Component target;
 		internal float delay, duration, elapsed;
-		internal bool started, relative, from;
+		internal bool captured, started, relative, from;
 		internal TweenCallback onStart, onComplete;
 		internal Func<Vector3> getter;
 		internal Action<Vector3> setter;
@@ -32,10 +32,15 @@ namespace DG.Tweening
 		internal bool Update(float dt)
 		{
 			if ((object)target != null && target == null) return true;
-			if (!started && from) Begin();
+			// A From tween jumps to its start value at once, before its delay.
+			if (from && !captured) Capture();
 			elapsed += dt;
 			if (elapsed < delay) return false;
-			if (!started) Begin();
+			if (!started) {
+				started = true;
+				onStart?.Invoke();
+				if (!captured) Capture();
+			}
 			float t = duration <= 0 ? 1f : Mathf.Clamp((elapsed - delay) / duration, 0f, 1f);
 			if (setter != null) Apply(shake != null && t < 1f ? startValue + shake(t) : Vector3Lerp(startValue, endValue, t));
 			if (t < 1f) return false;
@@ -44,10 +49,9 @@ namespace DG.Tweening
 			return true;
 		}
 
-		void Begin()
+		void Capture()
 		{
-			started = true;
-			onStart?.Invoke();
+			captured = true;
 			if (getter == null) return;
 			Vector3 current = getter();
 			Vector3 value = relative ? current + endValue : Mix(current, endValue);
