@@ -102,7 +102,7 @@ namespace UnityEngine
 			var shell = (Transform)original.transform.CloneRaw();
 			shell.children = new List<Transform>();
 			var go = (GameObject)original.CloneRaw();
-			typeof(GameObject).GetField("components", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(go, new List<Component>());
+			go.components = new List<Component>();
 			go.AddCopy(shell);
 			go.keep = false;
 			if (map.Count == 0) go.name += "(Clone)";
@@ -110,7 +110,7 @@ namespace UnityEngine
 			map[original.transform] = shell;
 			foreach (var c in original.components.Where(c => !(c is Transform))) {
 				var cc = (Component)c.CloneRaw();
-				if (cc is MonoBehaviour) typeof(MonoBehaviour).GetField("coroutines", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(cc, new List<Coroutine>());
+				if (cc is MonoBehaviour mb) mb.coroutines = new List<Coroutine>();
 				go.AddCopy(cc);
 				map[c] = cc;
 			}

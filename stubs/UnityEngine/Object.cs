@@ -61,7 +61,7 @@ namespace UnityEngine
 
 	public class GameObject : Object
 	{
-		internal readonly List<Component> components = new List<Component>();
+		internal List<Component> components = new List<Component>();
 		internal bool keep;
 		bool active = true;
 
@@ -173,7 +173,7 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool awoken, started;
-		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
+		internal List<Coroutine> coroutines = new List<Coroutine>();
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
