@@ -78,13 +78,6 @@ namespace UnityEngine
 			foreach (var t in types.Where(t => t != typeof(RectTransform))) AddComponent(t);
 		}
 
-		internal GameObject(string name, Transform shell)
-		{
-			this.name = name;
-			transform = shell;
-			Attach(shell);
-		}
-
 		void Attach(Component c)
 		{
 			c.gameObject = this;
