@@ -421,7 +421,8 @@ public class HomeSceneController : MonoBehaviour
                     // The chapter heading is moved to the sibling index just before the first item
                     // of that chapter, so labels must be ordered by chapter; a chapter with no
                     // items keeps its heading hidden and no later heading is placed.
-                    albumChapters[chapter - 1].transform.SetSiblingIndex(albumObj.transform.GetSiblingIndex()-1);
+                    albumChapters[chapter - 1].transform.SetAsLastSibling();
+                    albumChapters[chapter - 1].transform.SetSiblingIndex(albumObj.transform.GetSiblingIndex());
                     albumChapters[chapter - 1].SetActive(true);
                     chapter++;
                 }
@@ -434,14 +435,14 @@ public class HomeSceneController : MonoBehaviour
                     albumObj.SetActive(false);
                 }
             }
-
-            float compRate = SaveData.CalcAlbumCompleteRate(selectedCharacter.albumScenarioLabels);
-            // Truncates to one decimal place as a percentage, e.g. 0.99509 * 1000 = 995.09,
-            // floored to 995, then 99.5.
-            compRate = Mathf.Floor(compRate * 1000) / 10; // 0.99509, 0.993590 -> 99.5, 99.3
-
-            charaAlbum.Find("CompRate/Text").GetComponent<Text>().text = compRate.ToString();
         }
+
+        float compRate = SaveData.CalcAlbumCompleteRate(selectedCharacter.albumScenarioLabels);
+        // Truncates to one decimal place as a percentage, e.g. 0.99509 * 1000 = 995.09,
+        // floored to 995, then 99.5.
+        compRate = Mathf.Floor(compRate * 1000) / 10; // 0.99509, 0.993590 -> 99.5, 99.3
+
+        charaAlbum.Find("CompRate/Text").GetComponent<Text>().text = compRate.ToString();
 
         charaAlbum.gameObject.SetActive(true);
 

@@ -149,10 +149,6 @@ public class JobSceneController : MonoBehaviour {
 
 		bool rotating = false;
 
-		rotation.Repeat().Subscribe (v => {
-			ironBall.transform.Rotate(v.y * rotateRate, -v.x * rotateRate, 0);
-		});
-
 		var atomicalImmediatelyActionArea = touchAreaSelector
 			.Where (_ => Input.GetMouseButtonDown (0));
 
@@ -161,6 +157,10 @@ public class JobSceneController : MonoBehaviour {
 		atomicalImmediatelyActionArea.Where (obj => obj != null && obj.tag == "Dirt").Subscribe (_ => {
 			Debug.Log ("回転ロック");
 			currentMode = Mode.Brush;
+		});
+
+		rotation.Repeat().Subscribe (v => {
+			ironBall.transform.Rotate(v.y * rotateRate, -v.x * rotateRate, 0);
 		});
 
 		// DistinctUntilChanged counts a spot once while the pointer stays on it; leaving it and

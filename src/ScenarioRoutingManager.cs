@@ -65,7 +65,7 @@ public static class ScenarioRoutingManager {
 		string type = info.partMap[label].type;
 		// Unknown labels also count as leading to the map, matching LoadNextScene sending them to
 		// Home.
-		return type == "map" || type == "map_limit1" || type == "map_limit2";
+		return type == "map" || type == "map_limit1" || type == "map_limit2" || type == "map_limit3" || type == "map_limit4";
 	}
 	
 	// ランダムでくるシーンリスト(がリストの最後に入っている)

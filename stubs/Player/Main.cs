@@ -78,7 +78,8 @@ namespace Player
 				switch (w[0]) {
 				case "tap":
 					Button button = target.GetComponent<Button>();
-					if (button == null || !button.enabled || !button.interactable || !target.activeInHierarchy) {
+					// A shown interstitial covers the screen: only its close button takes a tap.
+					if (button == null || !button.enabled || !button.interactable || !target.activeInHierarchy || Find("Ad") != null && !w[1].StartsWith("Ad/")) {
 						Console.WriteLine("cannot tap " + w[1]);
 						return true;
 					}

@@ -31,7 +31,7 @@ namespace Player
 		static GameObject Obj(string path)
 		{
 			string[] parts = path.Split('/');
-			GameObject go = Loop.roots.LastOrDefault(r => r.name == parts[0]) ?? new GameObject(parts[0], typeof(RectTransform));
+			GameObject go = Loop.roots.LastOrDefault(r => r.name == parts[0] && !r.keep) ?? new GameObject(parts[0], typeof(RectTransform));
 			foreach (var part in parts.Skip(1)) {
 				Transform child = go.transform.Find(part);
 				if (child == null) {
@@ -129,7 +129,7 @@ namespace Player
 			Add<ProgressLabel>("Canvas/ProgressLabel").gameObject.AddComponent<Text>();
 			Add<Image>("Canvas/Footer/Chara");
 			Button("Canvas/Footer/Chara", home.ShowCharacterList);
-			Obj("Canvas/Footer/Chara/Heart");
+			Hidden("Canvas/Footer/Chara/Heart");
 			Button("Canvas/Footer/Mission", home.ShowMission, "ミッション");
 			Obj("Canvas/Footer/Mission/Badge");
 			Button("Canvas/Footer/Help", home.ShowHelp, "ヘルプ");
@@ -151,7 +151,7 @@ namespace Player
 				Button(path, null, chara.name);
 				Button(path + "/Select", null, "プロフィール");
 				Add<Image>(path + "/BarBack/Bar");
-				Add<Image>(path + "/Status");
+				if (chara.id != "gorosuke") Add<Image>(path + "/Status");
 				Obj("Canvas/CharaProfile/Base/" + chara.id);
 			}
 			List("Canvas/CharaList", close);

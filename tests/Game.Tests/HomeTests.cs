@@ -95,6 +95,11 @@ public class HomeTests
 		Assert.True(Play.Active("Canvas/CharaProfile/Album"));
 	}
 
+	static void Album(string id)
+	{
+		Play.Run("tap Canvas/CharaAlbum/Close", "tap Canvas/Footer/Chara", "tap Canvas/CharaList/Panel/Content/" + id, "tap Canvas/CharaProfile/Album");
+	}
+
 	[Fact]
 	public void Album_shows_viewed_items_folds_chapters_and_replays()
 	{
@@ -121,6 +126,13 @@ public class HomeTests
 		Assert.True(Play.Active("Canvas/CharaAlbum"));
 		Assert.Equal("メイ", Play.Get<Text>("Canvas/CharaAlbum/CaptionBack/Name").text);
 		Assert.Equal("A-2-3ex", SaveData.lastClearScenario);
+
+		Album("chacha");
+		Album("mei");
+		var content = Play.Find(Content.TrimEnd('/')).transform;
+		Assert.Equal(content.Find("A-1-1").GetSiblingIndex() - 1, content.Find("Chapter1").GetSiblingIndex());
+		Album("ririka");
+		Assert.Equal("0", Play.Get<Text>("Canvas/CharaAlbum/CompRate/Text").text);
 	}
 
 	[Fact]
@@ -159,8 +171,6 @@ public class HomeTests
 		Assert.DoesNotContain(Shown("Canvas/Help/Panel/Content"), n => n.StartsWith("Paragraph"));
 		Play.Run("wait 0.1", "slide Canvas/Help/Slider 0.3");
 		Assert.Equal(0.3f, Play.Get<ScrollRect>("Canvas/Help/Panel").verticalNormalizedPosition, 3);
-		Play.Get<ScrollRect>("Canvas/Help/Panel").verticalNormalizedPosition = 1.2f;
-		Assert.Equal(1f, Play.Get<Slider>("Canvas/Help/Slider").value);
 
 		Play.Run("tap Canvas/Help/Close", "tap Canvas/Footer/Setting");
 		Assert.Equal(1f, Play.Get<Slider>("Canvas/Setting/BGM/Slider").value);

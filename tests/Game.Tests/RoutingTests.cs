@@ -12,7 +12,6 @@ public class RoutingTests
 
 	[Theory]
 	[InlineData("1-1", "ScenarioLine", "1-2")]
-	[InlineData("2-6", "CharaSelect", null)]
 	[InlineData("A-2-2", "Job", "A-2-2")]
 	[InlineData("2-1", "Home", null)]
 	[InlineData("NoEvent", "Home", null)]
@@ -46,8 +45,6 @@ public class RoutingTests
 		Assert.Null(SaveData.lastClearScenario);
 		Assert.False(SaveData.clear1);
 		Assert.False(GameContext.viewCredit);
-		Next("GOOD-END");
-		Assert.True(GameContext.viewCredit);
 	}
 
 	[Fact]

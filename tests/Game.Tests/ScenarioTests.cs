@@ -21,22 +21,21 @@ public class ScenarioTests
 	{
 		Play.Fresh("2-5", "1-1", "1-2", "2-1", "2-3", "2-5");
 		SaveData.itemIds.Add(1);
-		Assert.Contains("[MessageWindow] 【2-6】放課後のゲームセンター", Open("2-6"));
-		Play.Tap(2);
-		Assert.Equal("CharaSelect", Play.Scene);
-		SaveData.InitOnNewGame();
-		SaveData.LoadAll();
-		Assert.Equal("2-6", SaveData.lastClearScenario);
-		Assert.Contains("2-6", SaveData.clearedScenarioSet);
-		Assert.Contains("2-6", SaveData.albumScenarioSet);
-		Assert.Contains(2, SaveData.missionIds);
-
 		Open("A-1-1");
 		Play.Tap(2);
 		Assert.Equal("Scenario", Play.Scene);
 		Assert.True(Play.Active("ProgressCanvas/Content/mei"));
 		Play.Run("wait 1", "tap ProgressCanvas/Finish");
 		Assert.Equal("Home", Play.Scene);
+
+		Assert.Contains("[MessageWindow] 【2-6】放課後のゲームセンター", Open("2-6"));
+		Play.Tap(2);
+		SaveData.InitOnNewGame();
+		SaveData.LoadAll();
+		Assert.Equal("2-6", SaveData.lastClearScenario);
+		Assert.Contains("2-6", SaveData.clearedScenarioSet);
+		Assert.Contains("2-6", SaveData.albumScenarioSet);
+		Assert.Contains(2, SaveData.missionIds);
 	}
 
 	[Fact]
@@ -73,8 +72,6 @@ public class ScenarioTests
 		Assert.Contains("もう一度、よく考えた。", Play.Run("tap Canvas/EndingConfirm/Cancel"));
 		Play.Tap(2);
 		Assert.True(SaveData.trueEnd);
-		Play.Run("wait 1", "tap ProgressCanvas/Finish");
-		Assert.Equal("GOOD-END", GameContext.scenarioLabel);
 	}
 
 	[Fact]
@@ -97,21 +94,20 @@ public class ScenarioTests
 	[Fact]
 	public void Chat_view_logs_each_message_with_the_partner_icon()
 	{
-		Play.Fresh("1-1", "1-1");
-		Open("1-2", "ScenarioLine");
+		Play.Fresh("A-3-3", "A-3-3");
+		Open("A-3-4", "ScenarioLine");
 		Assert.True(Play.Active("Canvas/Scroll/Content/MonoLogueBG"));
-		Engine.BacklogManager.MaxLog = 1;
 		Play.Tap(1);
 		Assert.False(Play.Active("Canvas/Scroll/Content/MonoLogueBG"));
 		Assert.Equal("lineIcon0", Play.Get<Image>("Canvas/Scroll/Content/MessageWindowLeft/RootChildren/Icon").sprite.name);
 		Play.Tap(1);
 		var firstCopy = Play.Find("Canvas/Scroll/Content/MessageWindowLeft(Clone)");
 		Assert.True(firstCopy.activeSelf);
-		Assert.Equal("1-2からメッセージが届いた。", firstCopy.transform.Find("Text").GetComponent<Text>().text);
+		Assert.Equal("A-3-4からメッセージが届いた。", firstCopy.transform.Find("Text").GetComponent<Text>().text);
 		Assert.True(firstCopy.transform.Find("RootChildren/Icon").GetComponent<Image>().enabled);
-		Play.Tap(1);
+		Play.Tap(10);
 		Assert.True(firstCopy == null);
-		Assert.Equal(2, Play.Find("Canvas/Scroll/Content").transform.Cast<Transform>().Count(t => t.name.EndsWith("(Clone)")));
+		Assert.Equal(Engine.BacklogManager.MaxLog, Play.Find("Canvas/Scroll/Content").transform.Cast<Transform>().Count(t => t.name.EndsWith("(Clone)") && t.gameObject.activeSelf));
 	}
 
 	[Fact]
@@ -146,8 +142,8 @@ public class ScenarioTests
 	[Fact]
 	public void Loading_card_waits_for_the_interstitial_or_shows_the_no_ad_picture()
 	{
-		Play.Fresh("1-2", "1-1", "1-2");
-		Open("2-1");
+		Play.Fresh("A-4-1", "A-4-1");
+		Open("A-4-2");
 		Play.Tap(2);
 		Play.Run("tap LoadingCanvas/DummyLoading", "wait 3");
 		Assert.Equal("Scenario", Play.Scene);

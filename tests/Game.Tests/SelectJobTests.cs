@@ -27,7 +27,7 @@ public class SelectJobTests
 		Assert.Equal("B-1-1", GameContext.scenarioLabel);
 
 		Play.Fresh("A-4-3", "A-1-1", "A-2-3-2", "A-4-2", "A-4-3");
-		Play.Run("load CharaSelect");
+		Play.Run("load CharaSelect", "tap Ad/Close");
 		Assert.Equal(new[] { "mei" }, Open());
 		Play.Run("tap " + Panel + "mei");
 		Assert.Equal("status1", Play.Get<Image>("Canvas/Confirm/Status").sprite.name);
@@ -35,7 +35,7 @@ public class SelectJobTests
 		Assert.Equal("A-4-4", GameContext.scenarioLabel);
 
 		Play.Fresh("B-S", "A-1-1", "A-2-3-2", "A-4-2", "A-4-4", "B-1-1", "B-4-1", "B-4-a1", "B-4-3");
-		Play.Run("load CharaSelect");
+		Play.Run("load CharaSelect", "tap Ad/Close");
 		Assert.True(Play.Active(Panel + "mei/clear"));
 		Assert.False(Play.Active(Panel + "meguri/clear"));
 		Assert.Equal(new[] { "ririka" }, Open());
@@ -88,12 +88,13 @@ public class SelectJobTests
 		Play.Run("tap Canvas/Explain3/Start", "wait 2");
 		var ball = Play.Find("Tasks/Task1/IronBall").transform;
 		float turned = ball.eulerAngles.y;
+		Play.Run("press Tasks/Task1/IronBall/Dirt1", "drag 20 0", "release");
+		Assert.Equal(turned, ball.eulerAngles.y, 3);
+		Assert.Equal("50%", Play.Get<Text>("Canvas/Cleaness/Text").text);
 		Play.Run("press Tasks/Task1/IronBall", "drag 20 0", "release");
 		Assert.Equal(turned - 16f, ball.eulerAngles.y, 3);
 
-		Play.Run("press Tasks/Task1/IronBall/Dirt1", "wait 0.1");
-		Assert.Equal("50%", Play.Get<Text>("Canvas/Cleaness/Text").text);
-		Play.Run("press Tasks/Task1/IronBall/Dirt2", "press Tasks/Task1/IronBall", "wait 0.1");
+		Play.Run("press Tasks/Task1/IronBall/Dirt2", "wait 0.1", "press Tasks/Task1/IronBall", "wait 0.1");
 		Assert.Equal("50%", Play.Get<Text>("Canvas/Cleaness/Text").text);
 		Play.Run("press Tasks/Task1/IronBall/Dirt2", "release", "wait 6");
 		Assert.Equal("100%", Play.Get<Text>("Canvas/Cleaness/Text").text);

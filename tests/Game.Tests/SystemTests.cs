@@ -21,24 +21,27 @@ public class SystemTests
 		Assert.Equal("Debug", Play.Scene);
 		var labels = Play.Find("Canvas/ScenarioCheck/Panel/Content").transform.Cast<Transform>().Select(t => t.name).ToList();
 		Assert.Contains("EndingSelect", labels);
-		Assert.Contains("D-2-1", labels);
 		Play.Run("wait 0.1");
 		Assert.Equal(1f, Play.Get<Scrollbar>("Canvas/ScenarioCheck/Scrollbar").value);
-		Play.Run("tap Canvas/ScenarioCheck/Panel/Content/2-1");
-		Play.Tap(2);
-		Assert.Equal("Debug", Play.Scene);
+		foreach (var label in labels) {
+			Play.Run("tap Canvas/ScenarioCheck/Panel/Content/" + label);
+			Assert.Equal(label, GameContext.scenarioLabel);
+			for (int i = 0; i < 20 && Play.Scene != "Debug"; i++) Play.Run(Play.Active("Canvas/EndingConfirm") ? "tap Canvas/EndingConfirm/Decide" : "tap Canvas/Tap");
+			Assert.Equal("Debug", Play.Scene);
+		}
 		Assert.Equal("1-2", SaveData.lastClearScenario);
 
 		Play.Run("tap " + Functions + "CompleteAlbum/Button");
-		Assert.Contains("GOOD-END", SaveData.albumScenarioSet);
+		Assert.Equal(labels.Count, SaveData.albumScenarioSet.Count);
 		Play.Run("tap " + Functions + "InitAlbum/Button");
 		Assert.Empty(SaveData.albumScenarioSet);
 		Play.Run("tap " + Functions + "AdCheck/Button");
 		Assert.True(Play.Active("Ad/Close"));
 		Play.Run("tap Ad/Close", "tap " + Functions + "JobCheck/Button");
 		Assert.Equal("Job", Play.Scene);
-		Play.Run("load Debug", "tap " + Functions + "D-2-1/Button");
-		Assert.Equal("D-2-1", GameContext.scenarioLabel);
+		Assert.Equal(SceneName.Debug, GameContext.scnarioBackSceneName);
+		Play.Run("load Debug", "tap " + Functions + "D-2-1/Button", "tap Canvas/Tap", "tap Canvas/EndingConfirm/Decide", "tap Canvas/Tap", "tap Canvas/Tap");
+		Assert.Equal("D-2-1", SaveData.lastClearScenario);
 		Play.Run("load Debug", "tap " + Functions + "BeforeClear/Button");
 		Assert.Equal("Title", Play.Scene);
 		Assert.Equal("2-6", SaveData.lastClearScenario);

@@ -19,9 +19,12 @@ public class TitleTests
 		Assert.False(Play.Active("Canvas/Debug"));
 		var sound = Play.Find("SoundManager");
 		var ads = Play.Find("AdManager");
-		Play.Run("load Home", "load Title");
+		Bgm.time = 5f;
+		Play.Run("load Boot");
+		Assert.Equal("Title", Play.Scene);
 		Assert.Same(sound, Play.Find("SoundManager"));
 		Assert.Same(ads, Play.Find("AdManager"));
+		Assert.Equal(5f, Bgm.time);
 		Assert.Single(Loop.roots, r => r.name == "EventSystem");
 	}
 
@@ -57,7 +60,7 @@ public class TitleTests
 		Assert.Equal("title2", Play.Get<Image>("Canvas/BG").sprite.name);
 		Play.Run("tap Canvas/NewGame");
 		Assert.Equal("Scenario", Play.Scene);
-		Assert.Equal("BAD-END", GameContext.scenarioLabel);
+		Assert.Equal("D-2-1", SaveData.lastClearScenario);
 	}
 
 	[Fact]
