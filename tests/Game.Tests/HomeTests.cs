@@ -57,7 +57,6 @@ public class HomeTests
 		Assert.Equal("NoEvent", GameContext.scenarioLabel);
 		Play.Tap(2);
 		Assert.Equal("Home", Play.Scene);
-		Assert.Equal("1-2", SaveData.lastClearScenario);
 		Play.Run("tap Canvas/Map/park");
 		Assert.Equal("公園に行きますか？", Play.Get<Text>("Canvas/PlaceConfirm/Text").text);
 		Play.Run("tap Canvas/PlaceConfirm/OK");

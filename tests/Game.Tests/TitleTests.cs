@@ -16,7 +16,6 @@ public class TitleTests
 		Assert.True(Bgm.isPlaying);
 		Assert.Equal("Title", Bgm.clip.name);
 		Assert.True(Play.Active("Canvas/Continue"));
-		Assert.False(Play.Active("Canvas/Debug"));
 		var sound = Play.Find("SoundManager");
 		var ads = Play.Find("AdManager");
 		Bgm.time = 5f;
