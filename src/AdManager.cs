@@ -95,6 +95,8 @@ public class AdManager : MonoBehaviour
 
 	public void Re_requestInterstitial()
 	{
+		// The unshown ad is destroyed before a fresh one replaces it.
+		interstitial.Destroy();
 		RequestInterstitial();
 	}
 

@@ -29,9 +29,10 @@ public class MenuPanel : MonoBehaviour
     {
         menu.onClick.AddListener(() => {
             menuOpen = !menuOpen;
-            // The panel is reset to its rest position before each tween so interrupted tweens
-            // don't drift it. Opening slides in from 400 left of rest; closing slides 400 left,
-            // then hides.
+            // A running tween is killed and the panel reset to its rest position before each tween,
+            // so an interrupted close can't hide a reopened panel. Opening slides in from 400 left
+            // of rest; closing slides 400 left, then hides.
+            funcPanel.DOKill();
             funcPanel.anchoredPosition = funcPanelInitPos;
 
             if (menuOpen) {

@@ -72,8 +72,7 @@ public class ScenarioInfo : ScriptableObject
 
     public void Init()
     {
-        // Init builds the maps only once per instance. Clear leaves this flag set, so a later Init
-        // call does nothing.
+        // Init builds the maps only once per instance, until Clear empties them.
         if (initialized) return;
 
         foreach (var part in partList)
@@ -113,6 +112,7 @@ public class ScenarioInfo : ScriptableObject
         partMap.Clear();
         itemGainMap.Clear();
         missionGainMap.Clear();
+        initialized = false;
     }
 
     public override string ToString()

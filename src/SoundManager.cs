@@ -194,10 +194,7 @@ public class SoundManager : MonoBehaviour {
     if (!enable || instance == null) {
       return;
     }
-    if (loop) {
-      // Loop is only ever set and never reset here, so a looped SE keeps looping on later plays.
-      instance.seSource[id].loop = true;
-    }
+    instance.seSource[id].loop = loop;
     instance.seSource[id].Play();
   }
 

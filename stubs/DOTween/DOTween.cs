@@ -1,5 +1,5 @@
 // Stand-in of DOTween (DG.Tweening): the shortcut tweens that the scripts call move their targets
-// over game time (linear), with From, SetRelative, SetDelay, OnStart and OnComplete; sequences run
+// over game time (linear), with From, SetRelative, SetDelay, OnStart, OnComplete and DOKill; sequences run
 // their callbacks after their delay. A hidden persistent component updates every tween each frame.
 using System;
 using System.Collections.Generic;
@@ -105,6 +105,7 @@ namespace DG.Tweening
 		}
 
 		public static Sequence Sequence() { return Add(new Sequence()); }
+		public static int Kill(object target) { return tweens.RemoveAll(t => (object)t.target == target); }
 	}
 
 	public static class TweenSettingsExtensions
@@ -137,6 +138,8 @@ namespace DG.Tweening
 		public static Tweener DOAnchorPosX(this RectTransform t, float end, float duration) { return Axis(t, () => t.anchoredPosition, v => t.anchoredPosition = v, new Vector3(1, 0, 0), end, duration); }
 		public static Tweener DOAnchorPosY(this RectTransform t, float end, float duration) { return Axis(t, () => t.anchoredPosition, v => t.anchoredPosition = v, new Vector3(0, 1, 0), end, duration); }
 		public static Tweener DOScale(this Transform t, float end, float duration) { return To(t, () => t.localScale, v => t.localScale = v, new Vector3(end, end, end), duration); }
+
+		public static int DOKill(this Component target) { return DOTween.Kill(target); }
 
 		public static Tweener DOShakePosition(this Transform t, float duration, float strength, int vibrato)
 		{

@@ -122,6 +122,9 @@ public class ScenarioTests
 		Assert.False(Play.Active("Canvas/MenuPanel/Panel/End"));
 		Play.Run("wait 0.5");
 		Assert.Equal(-130f, Play.Find("Canvas/MenuPanel/Panel").transform.localPosition.x, 3);
+		Play.Run("tap Canvas/MenuPanel/MenuButton", "wait 0.1", "tap Canvas/MenuPanel/MenuButton", "wait 0.5");
+		Assert.True(Play.Active("Canvas/MenuPanel/Panel"));
+		Assert.Equal(-130f, Play.Find("Canvas/MenuPanel/Panel").transform.localPosition.x, 3);
 		Play.Run("tap Canvas/MenuPanel/Panel/Log");
 		Assert.False(Play.Active("Canvas/MenuPanel/Panel"));
 
