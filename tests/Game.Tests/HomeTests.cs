@@ -8,7 +8,6 @@ using Xunit;
 public class HomeTests
 {
 	const string Content = "Canvas/CharaAlbum/Panel/Content/";
-	static AudioSource Bgm { get { return Play.Find("SoundManager").GetComponent<AudioSource>(); } }
 	static string[] Shown(string path) { return Play.Find(path).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name).ToArray(); }
 
 	static void Home(string lastClear, params string[] cleared)
@@ -24,7 +23,7 @@ public class HomeTests
 		Assert.Equal("charaIcon0", Play.Get<Image>("Canvas/Footer/Chara").sprite.name);
 		Assert.Equal(100f, Play.Get<Image>("Canvas/Footer/Chara").rectTransform.sizeDelta.x);
 		Assert.False(Play.Active("Canvas/Footer/Chara/Heart"));
-		Assert.Equal("Home", Bgm.clip.name);
+		Assert.Equal("Home", Play.Bgm.clip.name);
 
 		Home("B-4-d1", "B-4-d1");
 		Assert.Equal("charaIcon1", Play.Get<Image>("Canvas/Footer/Chara").sprite.name);
@@ -35,7 +34,7 @@ public class HomeTests
 		Assert.False(Play.Get<Button>("Canvas/Footer/Chara").interactable);
 
 		Home("2-3", "2-3");
-		Assert.Equal("Title", Bgm.clip.name);
+		Assert.Equal("Title", Play.Bgm.clip.name);
 	}
 
 	[Fact]
@@ -174,7 +173,7 @@ public class HomeTests
 		Play.Run("tap Canvas/Help/Close", "tap Canvas/Footer/Setting");
 		Assert.Equal(1f, Play.Get<Slider>("Canvas/Setting/BGM/Slider").value);
 		Play.Run("slide Canvas/Setting/BGM/Slider 0.4", "slide Canvas/Setting/SE/Slider 0.2", "tap Canvas/Setting/Close");
-		Assert.Equal(0.4f, Bgm.volume, 3);
+		Assert.Equal(0.4f, Play.Bgm.volume, 3);
 		Assert.All(Play.Field<AudioSource[]>(Play.Get<SoundManager>("SoundManager"), "seSource"), se => Assert.Equal(0.2f, se.volume, 3));
 		string saved = File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"));
 		string line = saved.Split('\n').First(l => l.StartsWith(Extensions.Encryptor.SHA1("bgmVolume")));

@@ -63,6 +63,7 @@ static class Play
 
 	public static GameObject Find(string path) { return Game.Find(path); }
 	public static T Get<T>(string path) { return Find(path).GetComponent<T>(); }
+	public static AudioSource Bgm { get { return Get<AudioSource>("SoundManager"); } }
 	public static bool Active(string path) { var go = Find(path); return go != null && go.activeInHierarchy; }
 	public static string Scene { get { return Application.loadedLevelName; } }
 	public static T Field<T>(object target, string name) { return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target); }

@@ -8,7 +8,6 @@ using Xunit;
 public class SystemTests
 {
 	const string Functions = "Canvas/FunctionList/Panel/Content/";
-	static AudioSource Bgm { get { return Play.Find("SoundManager").GetComponent<AudioSource>(); } }
 
 	[Fact]
 	public void Debug_scene_plays_each_label_and_runs_its_functions()
@@ -110,7 +109,7 @@ public class SystemTests
 	{
 		Play.Fresh();
 		var se = Play.Field<AudioSource[]>(Play.Get<SoundManager>("SoundManager"), "seSource");
-		Bgm.time = 5f;
+		Play.Bgm.time = 5f;
 		SoundManager.PlayBgm(Sound.BGM_Title);
 		Assert.Equal(5f, SoundManager.GetCurrentBgmTime());
 		SoundManager.PlayBgm(Sound.BGM_Title, true);
@@ -128,7 +127,7 @@ public class SystemTests
 			SoundManager.SetEnable(true);
 		}
 		SoundManager.PlayLastBgm();
-		Assert.Equal("Home", Bgm.clip.name);
+		Assert.Equal("Home", Play.Bgm.clip.name);
 		Assert.True(SoundManager.IsBgmPlaying());
 	}
 

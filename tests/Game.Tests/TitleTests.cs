@@ -5,25 +5,23 @@ using Xunit;
 
 public class TitleTests
 {
-	static AudioSource Bgm { get { return Play.Find("SoundManager").GetComponent<AudioSource>(); } }
-
 	[Fact]
 	public void Boot_opens_title_with_music_and_version_and_keeps_the_managers()
 	{
 		Play.Fresh("1-2", "1-1", "1-2");
 		Assert.Equal("Title", Play.Scene);
 		Assert.Equal("ver 1.0.0", Play.Get<Text>("Canvas/Version").text);
-		Assert.True(Bgm.isPlaying);
-		Assert.Equal("Title", Bgm.clip.name);
+		Assert.True(Play.Bgm.isPlaying);
+		Assert.Equal("Title", Play.Bgm.clip.name);
 		Assert.True(Play.Active("Canvas/Continue"));
 		var sound = Play.Find("SoundManager");
 		var ads = Play.Find("AdManager");
-		Bgm.time = 5f;
+		Play.Bgm.time = 5f;
 		Play.Run("load Boot");
 		Assert.Equal("Title", Play.Scene);
 		Assert.Same(sound, Play.Find("SoundManager"));
 		Assert.Same(ads, Play.Find("AdManager"));
-		Assert.Equal(5f, Bgm.time);
+		Assert.Equal(5f, Play.Bgm.time);
 		Assert.Single(Loop.roots, r => r.name == "EventSystem");
 	}
 
@@ -69,12 +67,12 @@ public class TitleTests
 		ScenarioRoutingManager.LoadNextScene("GOOD-END");
 		Play.Run("wait 0");
 		Assert.True(Play.Active("Canvas/Credit"));
-		Assert.Equal("Ending", Bgm.clip.name);
+		Assert.Equal("Ending", Play.Bgm.clip.name);
 		Play.Run("wait 10");
 		Assert.True(Play.Active("Canvas/Credit/Text2"));
 		Play.Run("wait 20");
 		Assert.False(Play.Active("Canvas/Credit"));
-		Assert.Equal("Title", Bgm.clip.name);
-		Assert.Equal(1f, Bgm.volume);
+		Assert.Equal("Title", Play.Bgm.clip.name);
+		Assert.Equal(1f, Play.Bgm.volume);
 	}
 }
