@@ -96,12 +96,7 @@ namespace UnityEngine
 			if (type == typeof(string)) return json.GetString();
 			if (type == typeof(bool)) return json.GetBoolean();
 			if (type.IsPrimitive) return Convert.ChangeType(json.GetDouble(), type);
-			if (type.IsArray) {
-				var items = json.EnumerateArray().Select(e => Read(type.GetElementType(), e)).ToArray();
-				Array a = Array.CreateInstance(type.GetElementType(), items.Length);
-				Array.Copy(items, a, items.Length);
-				return a;
-			}
+			if (type.IsArray) return json.EnumerateArray().Select(e => Read(type.GetElementType(), e)).ToArray().AsArrayOf(type);
 			object o = Activator.CreateInstance(type, true);
 			if (o is IList list) {
 				foreach (var e in json.EnumerateArray()) list.Add(Read(type.GetGenericArguments()[0], e));

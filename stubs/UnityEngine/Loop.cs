@@ -135,7 +135,7 @@ namespace UnityEngine
 			}
 		}
 
-		static Array AsArrayOf(this Object[] items, Type arrayType)
+		internal static Array AsArrayOf(this object[] items, Type arrayType)
 		{
 			Array a = Array.CreateInstance(arrayType.GetElementType(), items.Length);
 			Array.Copy(items, a, items.Length);
