@@ -1,6 +1,7 @@
 // Stand-in of DOTween (DG.Tweening): the shortcut tweens that the scripts call move their targets
-// over game time (linear), with From, SetRelative, SetDelay, OnStart, OnComplete and DOKill; sequences run
-// their callbacks after their delay. A hidden persistent component updates every tween each frame.
+// over game time (linear), with From, SetRelative, SetDelay, OnStart, OnComplete and DOKill;
+// sequences run their callbacks after their delay. A hidden persistent component updates every tween
+// each frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
