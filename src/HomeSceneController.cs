@@ -362,7 +362,7 @@ public class HomeSceneController : MonoBehaviour
                 cur.GetComponent<Button>().interactable = interactable;
 
                 var temp = label;
-                var sceneName = ScenarioRoutingManager.GetNamyByLabel(label);
+                var sceneName = ScenarioRoutingManager.GetNameByLabel(label);
                 cur.GetComponent<Button>().onClick.AddListener(() =>
                 {
                     albumConfirm.transform.Find("Text").GetComponent<Text>().text = albumConfirmStr.Replace("<name>", sceneName);

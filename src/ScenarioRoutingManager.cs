@@ -246,7 +246,7 @@ public static class ScenarioRoutingManager {
 	}
 	
 	// ラベルの名前を取得
-	public static string GetNamyByLabel(string label) {
+	public static string GetNameByLabel(string label) {
 		if (!info.partMap.ContainsKey(label)) {
 			Debug.LogWarning("シナリオパート情報がありません:" + label);
 			// Falls back to the label itself so callers always get displayable text.
