@@ -160,7 +160,7 @@ public class CharaSelectSceneController : MonoBehaviour {
 	public void SelectScenario(string label) {
 		SoundManager.PlaySe(Sound.SE_Button, false);
 		GameContext.scenarioLabel = label;
-		GameContext.scnarioBackSceneName = SceneName.Home;
+		GameContext.scenarioBackSceneName = SceneName.Home;
 		// Always loads the Scenario scene, whatever lineView is set for the label.
 		Application.LoadLevel(SceneName.Scenario);
 	}

@@ -52,7 +52,7 @@ public class DebugSceneController : MonoBehaviour
 		void LoadScenario (string label)
 		{
 				GameContext.scenarioLabel = label;
-				GameContext.scnarioBackSceneName = SceneName.Debug;				//呼び出し元（hard wired)
+				GameContext.scenarioBackSceneName = SceneName.Debug;				//呼び出し元（hard wired)
 
 				// Scenes listed in the routing data choose line view from their own entry; any
 				// other label uses the line view only for "SampleLine".
@@ -69,7 +69,7 @@ public class DebugSceneController : MonoBehaviour
 				Transform parent = functionList.Find ("Panel/Content");
 				parent.Find ("JobCheck/Button").GetComponent<Button> ().onClick.AddListener (() => {
 						GameContext.scenarioLabel = null;
-						GameContext.scnarioBackSceneName = SceneName.Debug;
+						GameContext.scenarioBackSceneName = SceneName.Debug;
 						Application.LoadLevel (SceneName.Job);
 				});
 				parent.Find ("AdCheck/Button").GetComponent<Button> ().onClick.AddListener (() => {
@@ -102,7 +102,7 @@ public class DebugSceneController : MonoBehaviour
 						GameContext.scenarioLabel = "D-2-1";
 						// Unlike the other scenario launches, this one returns to Home instead of
 						// this screen.
-						GameContext.scnarioBackSceneName = SceneName.Home;
+						GameContext.scenarioBackSceneName = SceneName.Home;
 						Application.LoadLevel (SceneName.Scenario);
 				});
 				parent.Find ("BeforeClear/Button").GetComponent<Button> ().onClick.AddListener (() => {

@@ -12,7 +12,7 @@ public static class GameContext
 
 	public static string scenarioLabel = null;
 
-	public static string scnarioBackSceneName = null;
+	public static string scenarioBackSceneName = null;
 
 	/// <summary>
 	/// Receives the scenario's Utage engine so it can fill in its parameters; MapController sets

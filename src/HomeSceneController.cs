@@ -380,7 +380,7 @@ public class HomeSceneController : MonoBehaviour
                         GameContext.isAlbumMode = true;
                         GameContext.selectedCharacter = selectedCharacter;
                         GameContext.scenarioLabel = temp;
-                        GameContext.scnarioBackSceneName = SceneName.Home;
+                        GameContext.scenarioBackSceneName = SceneName.Home;
 
                         Application.LoadLevel(ScenarioRoutingManager.GetScenarioScene(temp));
                     };

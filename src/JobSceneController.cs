@@ -165,7 +165,7 @@ public class JobSceneController : MonoBehaviour {
 
 		// DistinctUntilChanged counts a spot once while the pointer stays on it; leaving it and
 		// coming back counts again.
-		var dirtSelecter = touchAreaSelector
+		var dirtSelector = touchAreaSelector
 			.SkipUntil(this.UpdateAsObservable()
 				.Where(_ => currentMode == Mode.Brush && Input.GetMouseButtonDown(0)))
 			.TakeUntil(this.UpdateAsObservable()
@@ -173,7 +173,7 @@ public class JobSceneController : MonoBehaviour {
 			.Where(obj => obj != null)
 			.DistinctUntilChanged();
 		
-		dirtSelecter.Where(obj => obj.tag == "Dirt").Repeat().Subscribe(obj => {
+		dirtSelector.Where(obj => obj.tag == "Dirt").Repeat().Subscribe(obj => {
 			SoundManager.PlaySe(Sound.SE_Break);
 			// A true result means this spot is finished: rotation is unlocked and the current
 			// clean rate is shown.
@@ -423,7 +423,7 @@ public class JobSceneController : MonoBehaviour {
 	private void ExitScene() {
 		if (developMode) {
 			// 開発中のみ
-			Application.LoadLevel (GameContext.scnarioBackSceneName ?? Application.loadedLevelName);
+			Application.LoadLevel (GameContext.scenarioBackSceneName ?? Application.loadedLevelName);
 		} else {
 			Application.LoadLevel (SceneName.Home);
 		}

@@ -150,7 +150,7 @@ public class MapController : MonoBehaviour
                 // エラー！
                 GameContext.scenarioLabel = "NoEvent";
 
-                GameContext.scnarioBackSceneName = SceneName.Home;
+                GameContext.scenarioBackSceneName = SceneName.Home;
                 Application.LoadLevel(SceneName.Scenario);
             }
         };
@@ -186,7 +186,7 @@ public class MapController : MonoBehaviour
         SoundManager.PlaySe(Sound.SE_Button);
         GameContext.scenarioLabel = label;
 
-        GameContext.scnarioBackSceneName = SceneName.Home;
+        GameContext.scenarioBackSceneName = SceneName.Home;
         Application.LoadLevel(SceneName.Scenario);
     }
 }

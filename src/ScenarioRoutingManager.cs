@@ -93,7 +93,7 @@ public static class ScenarioRoutingManager {
 			// from the label before the swap.
 			string nextLabel = part.nextList[0];
 			GameContext.scenarioLabel = GetJumpScenarioLabel(nextLabel);
-			GameContext.scnarioBackSceneName = SceneName.Home;
+			GameContext.scenarioBackSceneName = SceneName.Home;
 			Application.LoadLevel(GetScenarioScene(nextLabel));
 			break;
 		}
@@ -109,7 +109,7 @@ public static class ScenarioRoutingManager {
 				// EXモード解禁済み
 				string nextLabel = part.nextList[0];
 				GameContext.scenarioLabel = nextLabel;
-				GameContext.scnarioBackSceneName = SceneName.Home;
+				GameContext.scenarioBackSceneName = SceneName.Home;
 				Application.LoadLevel(info.partMap[nextLabel].lineView ? SceneName.ScenarioLine : SceneName.Scenario);
 			} else {
 				SaveData.clear1 = true;
@@ -150,7 +150,7 @@ public static class ScenarioRoutingManager {
 			// index 0.
 			string nextScene = part.nextList[SaveData.trueEnd ? 1 : 0];
 			GameContext.scenarioLabel = GetJumpScenarioLabel(nextScene);
-			GameContext.scnarioBackSceneName = SceneName.Home;
+			GameContext.scenarioBackSceneName = SceneName.Home;
 			Application.LoadLevel(info.partMap[nextScene].lineView ? SceneName.ScenarioLine : SceneName.Scenario);
 			break;
 			
@@ -224,7 +224,7 @@ public static class ScenarioRoutingManager {
 		}
 			
 		GameContext.scenarioLabel = GetJumpScenarioLabel(label);
-		GameContext.scnarioBackSceneName = SceneName.Home;
+		GameContext.scenarioBackSceneName = SceneName.Home;
 		Application.LoadLevel(info.partMap[label].lineView ? SceneName.ScenarioLine : SceneName.Scenario);
 		return true;
 	}

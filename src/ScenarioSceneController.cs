@@ -92,9 +92,9 @@ public class ScenarioSceneController : MonoBehaviour {
     edgeCanvas.gameObject.SetActive(false);
 
     // Debug and album runs return straight away and skip saving, so they never record progress.
-    if (GameContext.scnarioBackSceneName == SceneName.Debug) {
+    if (GameContext.scenarioBackSceneName == SceneName.Debug) {
       // デバッグメニューから遷移してきたら返す
-      UnityEngine.Application.LoadLevel(GameContext.scnarioBackSceneName);
+      UnityEngine.Application.LoadLevel(GameContext.scenarioBackSceneName);
 
     } else if (GameContext.isAlbumMode) {
       // アルバムから来たら返す

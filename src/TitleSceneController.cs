@@ -35,7 +35,7 @@ public class TitleSceneController : MonoBehaviour {
   [SerializeField]
   private GameObject[] creditTexts;
 
-  private bool closeCreadit = false;
+  private bool closeCredit = false;
   private bool endBGM = false;
   private bool endFadeIn = false;
   private bool endFadeOut = false;
@@ -90,7 +90,7 @@ public class TitleSceneController : MonoBehaviour {
     SoundManager.PlaySe(Sound.SE_Button);
     SaveData.InitOnNewGame();
     GameContext.scenarioLabel = GlobalSetting.StartScenario;
-    GameContext.scnarioBackSceneName = SceneName.Home;
+    GameContext.scenarioBackSceneName = SceneName.Home;
     UnityEngine.Application.LoadLevel(SceneName.Scenario);
   }
 
@@ -150,7 +150,7 @@ public class TitleSceneController : MonoBehaviour {
   }
 
   public void CloseCredit() {
-    closeCreadit = true;
+    closeCredit = true;
   }
 
   /// <summary>

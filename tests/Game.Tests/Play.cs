@@ -32,7 +32,7 @@ static class Play
 		SaveData.SaveAll();
 		SaveData.Flush();
 		GameContext.isAlbumMode = GameContext.viewCredit = false;
-		GameContext.scenarioLabel = GameContext.scnarioBackSceneName = GameContext.debugReturnTo = null;
+		GameContext.scenarioLabel = GameContext.scenarioBackSceneName = GameContext.debugReturnTo = null;
 		GameContext.utageParamSetProc = null;
 		GlobalSetting.IsDebug = false;
 		Capture(Game.Start);

@@ -12,7 +12,7 @@ public class ScenarioTests
 	static string Open(string label, string scene = "Scenario")
 	{
 		GameContext.scenarioLabel = label;
-		GameContext.scnarioBackSceneName = SceneName.Home;
+		GameContext.scenarioBackSceneName = SceneName.Home;
 		return Play.Run("load " + scene);
 	}
 

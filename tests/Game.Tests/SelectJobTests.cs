@@ -118,7 +118,7 @@ public class SelectJobTests
 		Play.Fresh("C-2-2", "C-2-2");
 		GlobalSetting.IsDebug = true;
 		GameContext.scenarioLabel = null;
-		GameContext.scnarioBackSceneName = SceneName.Debug;
+		GameContext.scenarioBackSceneName = SceneName.Debug;
 		Play.Run("load Job", "wait 2.1", "tap Canvas/Explain1/Next", "tap Canvas/Explain2/Next", "tap Canvas/Explain3/Start", "wait 2");
 		for (int i = 0; i < 4; i++) {
 			WashAndWait();

@@ -38,7 +38,7 @@ public class SystemTests
 		Assert.True(Play.Active("Ad/Close"));
 		Play.Run("tap Ad/Close", "tap " + Functions + "JobCheck/Button");
 		Assert.Equal("Job", Play.Scene);
-		Assert.Equal(SceneName.Debug, GameContext.scnarioBackSceneName);
+		Assert.Equal(SceneName.Debug, GameContext.scenarioBackSceneName);
 		Play.Run("load Debug", "tap " + Functions + "D-2-1/Button", "tap Canvas/Tap", "tap Canvas/EndingConfirm/Decide", "tap Canvas/Tap", "tap Canvas/Tap");
 		Assert.Equal("D-2-1", SaveData.lastClearScenario);
 		Play.Run("load Debug", "tap " + Functions + "BeforeClear/Button");
