@@ -500,11 +500,11 @@ public class HomeSceneController : MonoBehaviour
 
             cur2.transform.Find("Progress1").GetComponent<Text>().text = data.progress1;
 
-            bool scenarioCleard = SaveData.clearedScenarioSet.Contains(data.progress1CheckScenario);
-            cur2.transform.Find("Check").gameObject.SetActive(scenarioCleard);
+            bool progress1Cleared = SaveData.clearedScenarioSet.Contains(data.progress1CheckScenario);
+            cur2.transform.Find("Check").gameObject.SetActive(progress1Cleared);
 
             Text tmpText = cur2.transform.Find("Progress2").GetComponent<Text>();
-            tmpText.text = scenarioCleard ? data.progress2 : "・？？？？？";
+            tmpText.text = progress1Cleared ? data.progress2 : "・？？？？？";
             // Hidden when there is no second step, even if the placeholder text was set.
             tmpText.enabled = !string.IsNullOrEmpty(data.progress2);
         }

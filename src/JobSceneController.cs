@@ -93,10 +93,10 @@ public class JobSceneController : MonoBehaviour {
 			explain.SetActive (false);
 		}
 
-		float position = 2f;
+		float loadingDelay = 2f;
 		loading.SetActive (true);
 		DOTween.Sequence ()
-			.SetDelay (position)
+			.SetDelay (loadingDelay)
 			.AppendCallback (() => {
 				loading.SetActive (false);
 				explains [0].SetActive (true);
@@ -149,12 +149,12 @@ public class JobSceneController : MonoBehaviour {
 
 		bool rotating = false;
 
-		var atomicalImmediatelyActionArea = touchAreaSelector
+		var pressedArea = touchAreaSelector
 			.Where (_ => Input.GetMouseButtonDown (0));
 
 		// A press on dirt switches to Brush, so the rotation stream, which only starts in Hand
 		// mode, stays idle while scrubbing.
-		atomicalImmediatelyActionArea.Where (obj => obj != null && obj.tag == "Dirt").Subscribe (_ => {
+		pressedArea.Where (obj => obj != null && obj.tag == "Dirt").Subscribe (_ => {
 			Debug.Log ("回転ロック");
 			currentMode = Mode.Brush;
 		});

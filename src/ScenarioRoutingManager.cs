@@ -173,11 +173,11 @@ public static class ScenarioRoutingManager {
 		switch (info.partMap[current].trigger) {
 		case "ex1":
 			// A-4-4、B-4-3、C-4-5のうち2つ以上クリア済み
-			int apAp = 0;
-			if (SaveData.clearedScenarioSet.Contains("A-4-4")) apAp++;
-			if (SaveData.clearedScenarioSet.Contains("B-4-3")) apAp++;
-			if (SaveData.clearedScenarioSet.Contains("C-4-5")) apAp++;
-			return apAp >= 2;
+			int clearedCount = 0;
+			if (SaveData.clearedScenarioSet.Contains("A-4-4")) clearedCount++;
+			if (SaveData.clearedScenarioSet.Contains("B-4-3")) clearedCount++;
+			if (SaveData.clearedScenarioSet.Contains("C-4-5")) clearedCount++;
+			return clearedCount >= 2;
 		}
 		// Any trigger other than an empty one or "ex1" keeps the part locked.
 		return false;
