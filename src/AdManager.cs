@@ -44,7 +44,7 @@ public class AdManager : MonoBehaviour
 	/// </summary>
 	private void RequestInterstitial()
 	{
-		interstitial = new InterstitialAd(GlobalSetting.AdMob_Interstitial_AdUnitID);;
+		interstitial = new InterstitialAd(GlobalSetting.AdMob_Interstitial_AdUnitID);
 		
 		AdRequest.Builder builder = new AdRequest.Builder();
 		AdRequest request = builder.Build();

@@ -483,7 +483,6 @@ public class HomeSceneController : MonoBehaviour
         foreach (MissionData data in info.missionList)
         {
             bool scenarioCleared = SaveData.clearedScenarioSet.Contains(data.clearScenario1) || SaveData.clearedScenarioSet.Contains(data.clearScenario2);
-            bool itemAvailable = SaveData.itemIds.Contains(data.itemId1) || SaveData.itemIds.Contains(data.itemId2);
             // A mission is listed only while it is held and neither of its clear scenarios has
             // been cleared.
             if (scenarioCleared || !SaveData.missionIds.Contains(data.id)) continue;

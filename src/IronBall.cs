@@ -43,7 +43,7 @@ public class IronBall : MonoBehaviour
 
         // Percentage removed, floored: 7 of 10 dirt gone gives 70. After ForceClean the list is
         // empty, so this reports 100.
-        return Mathf.FloorToInt((float)(initialDirtCount - activeCount) / (float)initialDirtCount * 100.0f);
+        return Mathf.FloorToInt((float)(initialDirtCount - activeCount) / initialDirtCount * 100.0f);
     }
 
     public void ForceClean()

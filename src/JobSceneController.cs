@@ -147,8 +147,6 @@ public class JobSceneController : MonoBehaviour {
 		// turns -8 degrees about Y.
 		float rotateRate = -0.8f;
 
-		bool rotating = false;
-
 		var pressedArea = touchAreaSelector
 			.Where (_ => Input.GetMouseButtonDown (0));
 
@@ -179,7 +177,6 @@ public class JobSceneController : MonoBehaviour {
 			// clean rate is shown.
 			if(obj.GetComponent<Dirt>().AddDamage()) {
 				currentMode = Mode.Hand;
-				rotating = false;
 				cleanessBg.SetActive(true);
 				cleaness.text = ironBall.GetCleanRate() + "%";
 				cleaness.transform.DOScale (1.6f, 0.15f).From ();
@@ -203,7 +200,7 @@ public class JobSceneController : MonoBehaviour {
 					temp.gameObject.SetActive(false);
 					// Below five cleaned weights the player is asked whether to go on. At five the
 					// good result is granted without the grade dialog.
-					if(cleanCount < 5) {
+					if(cleanCount < MaxTask) {
 						ShowContinueGame ();
 						//　ここでダイアログを出す
 					} else {

@@ -236,7 +236,7 @@ public class SaveData : BaseSaveData
             }
         }
         // With 2 of 4 labels viewed the rate is 0.5. An empty array divides 0 by 0 and gives NaN.
-        return (float)n / (float)labels.Length;
+        return (float)n / labels.Length;
     }
 
     public static int GetClearLabelCount(string[] labels)
